@@ -8,6 +8,7 @@
  */
 using Newtonsoft.Json.Linq;
 using TorlaVex.Account.LenovoChannel;
+using LenovoSDK = TorlaVex.Account.LenovoChannel.LenovoSDK_x86;
 using TorlaVex.Account.Model;
 using TorlaVex.Common.Enums;
 using TorlaVex.ServerCommunicate;
