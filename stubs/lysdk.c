@@ -13,6 +13,19 @@ typedef void (*logout_callback)(int error);
 static login_callback on_login;
 static logout_callback on_logout;
 
+/* Reads the first line of a file, without its line end; empty when there is none. */
+static void read_line(const char *path, char *buf, int size)
+{
+    FILE *f = path ? fopen(path, "r") : NULL;
+    buf[0] = '\0';
+    if (f) {
+        if (!fgets(buf, size, f))
+            buf[0] = '\0';
+        fclose(f);
+    }
+    buf[strcspn(buf, "\r\n")] = '\0';
+}
+
 static void write_state(const char *token)
 {
     const char *path = getenv("LYSDK_STATE_FILE");
@@ -41,15 +54,8 @@ int LYSDK_LidClose(void)
 
 int LYSDK_LidGetLoginStatus(char *loginInfo, int bufLen)
 {
-    char token[1024] = "";
-    const char *path = getenv("LYSDK_STATE_FILE");
-    FILE *f = path ? fopen(path, "r") : NULL;
-    if (f) {
-        if (!fgets(token, sizeof token, f))
-            token[0] = '\0';
-        fclose(f);
-    }
-    token[strcspn(token, "\r\n")] = '\0';
+    char token[1024];
+    read_line(getenv("LYSDK_STATE_FILE"), token, sizeof token);
     snprintf(loginInfo, bufLen, "{\"loginInfo\":{\"loginstatus\":%s,\"token\":\"%s\"}}",
              *token ? "true" : "false", token);
     return 0;
@@ -78,14 +84,8 @@ int LYSDK_LidLogout(void)
 
 int LYSDK_GetDeviceID(const char *appInfo, char *deviceId, int bufLen)
 {
-    char id[64] = "";
-    FILE *f = fopen("/etc/machine-id", "r");
-    if (!f)
-        return 1;
-    if (!fgets(id, sizeof id, f))
-        id[0] = '\0';
-    fclose(f);
-    id[strcspn(id, "\r\n")] = '\0';
+    char id[64];
+    read_line("/etc/machine-id", id, sizeof id);
     snprintf(deviceId, bufLen, "%s", id);
     return *id ? 0 : 1;
 }

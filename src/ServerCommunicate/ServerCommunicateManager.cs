@@ -5,7 +5,6 @@
 using System;
 using System.Net;
 using System.Text;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using TorlaVex.Common.Enums;
 using TorlaVex.ServerCommunicate.CommonModel;
@@ -32,31 +31,28 @@ namespace TorlaVex.ServerCommunicate
 
         public ServerAccount GetTorlavexAccountById(string id, AccountCategory category)
         {
-            var json = Get("account?id=" + Uri.EscapeDataString(id ?? "") + "&category=" + category);
-            return json == null ? null : JsonConvert.DeserializeObject<ServerAccount>(json);
+            return Get("account?id=" + Uri.EscapeDataString(id ?? "") + "&category=" + category)?.ToObject<ServerAccount>();
         }
 
         public ServerAccount GetLenovoAccountByToken(string token)
         {
-            var json = Get("lenovo/token?token=" + Uri.EscapeDataString(token ?? ""));
-            JObject j = json == null ? null : JObject.Parse(json);
+            JObject j = Get("lenovo/token?token=" + Uri.EscapeDataString(token ?? ""));
             LenovoID = (string)j?["LenovoId"];
             return j?["Account"]?.ToObject<ServerAccount>();
         }
 
         public ServerAccount GetLenovoAccountById(string id)
         {
-            var json = Get("lenovo/account?id=" + Uri.EscapeDataString(id ?? ""));
-            return json == null ? null : JsonConvert.DeserializeObject<ServerAccount>(json);
+            return Get("lenovo/account?id=" + Uri.EscapeDataString(id ?? ""))?.ToObject<ServerAccount>();
         }
 
-        string Get(string path)
+        JObject Get(string path)
         {
             using (var client = new WebClient { Encoding = Encoding.UTF8 })
             {
                 try
                 {
-                    return client.DownloadString(baseAddress + path);
+                    return JObject.Parse(client.DownloadString(baseAddress + path));
                 }
                 catch (WebException ex) when ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound)
                 {
