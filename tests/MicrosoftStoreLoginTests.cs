@@ -2,6 +2,7 @@ using System;
 using TorlaVex.Account.Login;
 using TorlaVex.Common.Enums;
 using Windows.Services.Store;
+using Windows.System;
 using Xunit;
 
 public class MicrosoftStoreLoginTests : IDisposable
@@ -10,9 +11,12 @@ public class MicrosoftStoreLoginTests : IDisposable
 
     static StoreAppLicense License => StoreContext.GetForUser(null).GetAppLicenseAsync().Result;
 
+    static User LocalUser => User.FindAllAsync().Result[0];
+
     public void Dispose()
     {
         License.AddOnLicenses.Clear();
+        LocalUser.AuthenticationStatus = UserAuthenticationStatus.LocallyAuthenticated;
     }
 
     [Fact]
@@ -25,6 +29,14 @@ public class MicrosoftStoreLoginTests : IDisposable
         Assert.Equal(AccountCategory.Microsoft, acc.LoginType);
         Assert.Equal(acc.UserName, login.LoginById("any").UserName);
         login.Logout();
+    }
+
+    [Fact]
+    public void NoSignedInUserGivesAnUnnamedAccount()
+    {
+        LocalUser.AuthenticationStatus = UserAuthenticationStatus.Unauthenticated;
+
+        Assert.Equal(" ", login.Login().UserName);
     }
 
     [Fact]

@@ -33,7 +33,9 @@ namespace TorlaVex.Account.Login
             {
                 var regUsers = (await Windows.System.User.FindAllAsync()).ToArray();
                 // Takes the first user that is both LocallyAuthenticated and of type LocalUser.
+                // With no such user the name stays empty.
                 this.microsoftUser = regUsers.Where(p => p.AuthenticationStatus == Windows.System.UserAuthenticationStatus.LocallyAuthenticated && p.Type == Windows.System.UserType.LocalUser).FirstOrDefault();
+                if (this.microsoftUser == null) return;
                 firstName = (await this.microsoftUser.GetPropertyAsync("FirstName")) as string;
                 lastName = (await this.microsoftUser.GetPropertyAsync("LastName")) as string;
             }).Wait();
@@ -110,8 +112,9 @@ namespace TorlaVex.Account.Login
         {
             try
             {
-                ManagementObjectSearcher mgmt = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct");
-                foreach (ManagementObject obj in mgmt.Get())
+                using (ManagementObjectSearcher mgmt = new ManagementObjectSearcher("SELECT * FROM Win32_ComputerSystemProduct"))
+                using (ManagementObjectCollection rows = mgmt.Get())
+                foreach (ManagementObject obj in rows)
                 {
                     // Returns the UUID of the first row, and no rows or a failed query give an
                     // empty string.

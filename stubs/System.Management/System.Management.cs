@@ -3,11 +3,12 @@
  * Win32_ComputerSystemProduct with this machine's UUID: product_uuid where readable, else the
  * machine id written as a UUID.
  */
+using System.Collections.Generic;
 using System.IO;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         string query;
 
@@ -16,10 +17,11 @@ namespace System.Management
             query = queryString;
         }
 
-        public ManagementObject[] Get()
+        public ManagementObjectCollection Get()
         {
+            var rows = new ManagementObjectCollection();
             if (query.IndexOf("Win32_ComputerSystemProduct", StringComparison.OrdinalIgnoreCase) < 0)
-                return new ManagementObject[0];
+                return rows;
             string uuid;
             try
             {
@@ -29,7 +31,19 @@ namespace System.Management
             {
                 uuid = new Guid(File.ReadAllText("/etc/machine-id").Trim()).ToString();
             }
-            return new[] { new ManagementObject { UUID = uuid.ToUpperInvariant() } };
+            rows.Add(new ManagementObject { UUID = uuid.ToUpperInvariant() });
+            return rows;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        public void Dispose()
+        {
         }
     }
 

@@ -17,13 +17,15 @@ namespace Windows.System
 
     public class User
     {
-        public UserAuthenticationStatus AuthenticationStatus { get; } = UserAuthenticationStatus.LocallyAuthenticated;
+        static readonly User[] users = { new User() };
+
+        public UserAuthenticationStatus AuthenticationStatus { get; set; } = UserAuthenticationStatus.LocallyAuthenticated;
 
         public UserType Type { get; } = UserType.LocalUser;
 
         public static Task<IReadOnlyList<User>> FindAllAsync()
         {
-            return Task.FromResult<IReadOnlyList<User>>(new[] { new User() });
+            return Task.FromResult<IReadOnlyList<User>>(users);
         }
 
         /// <summary>
