@@ -40,7 +40,7 @@ namespace TorlaVex.Account.Login
         /// Doubled braces are literal in string.Format, which gives
         /// {"mchId":"…","appid":"…","key":"…"}.
         /// </summary>
-        static string msg = @"{{""mchId"":""{0}"",""appid"":""{1}"",""key"":""{2}""}}";
+        static string appInfoFormat = @"{{""mchId"":""{0}"",""appid"":""{1}"",""key"":""{2}""}}";
 
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace TorlaVex.Account.Login
         /// </summary>
         internal bool Init()
         {            
-            int result = LenovoSDK.LYSDK_LidInit(new StringBuilder(string.Format(msg, ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.LenovoKey)), LOGIN_CALLBACK, LOGOUT_CALLBACK);
+            int result = LenovoSDK.LYSDK_LidInit(new StringBuilder(string.Format(appInfoFormat, ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.LenovoKey)), LOGIN_CALLBACK, LOGOUT_CALLBACK);
             // Only a zero return counts as initialised, and after a failure each later call tries
             // Init again.
             isInit = (result == 0);
@@ -232,7 +232,7 @@ namespace TorlaVex.Account.Login
                 StringBuilder sb = new StringBuilder(10240);
                 // Uses the same app-info string as Init. Any exception, such as a missing DLL,
                 // yields an empty string.
-                LenovoSDK.LYSDK_GetDeviceID(new StringBuilder(string.Format(msg, ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.LenovoKey)), sb, sb.Capacity);
+                LenovoSDK.LYSDK_GetDeviceID(new StringBuilder(string.Format(appInfoFormat, ServerCommunicateManager.MchId, ServerCommunicateManager.AppId, ServerCommunicateManager.LenovoKey)), sb, sb.Capacity);
 
                 return sb.ToString();
             }
