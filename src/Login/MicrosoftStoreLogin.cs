@@ -71,10 +71,10 @@ namespace TorlaVex.Account.Login
 
             #region 设置Vip
             // Keeps add-ons that have a licence, with the latest expiration first.
-            var vs = appLicense.AddOnLicenses.Where(v => v.Value != null).OrderByDescending(x => x.Value.ExpirationDate.DateTime);
-            if (vs != null && vs.Count() > 0)
+            var licensedAddOns = appLicense.AddOnLicenses.Where(v => v.Value != null).OrderByDescending(x => x.Value.ExpirationDate.DateTime);
+            if (licensedAddOns != null && licensedAddOns.Count() > 0)
             {
-                var maxDay = vs.First().Value.ExpirationDate.DateTime;
+                var maxDay = licensedAddOns.First().Value.ExpirationDate.DateTime;
                 // 如果不论什么订阅的订阅日期<当前日期==》订阅过期
                 // 如果有任一订阅的日期>当前日期==》 订阅未过期
                 if (maxDay >= DateTime.Now.Date.AddDays(1))
@@ -82,7 +82,7 @@ namespace TorlaVex.Account.Login
                     // The expiry must reach at least the start of tomorrow, so an add-on ending
                     // later today does not count.
                     acc.IsVip = true;
-                    acc.VipExpired = vs.First().Value.ExpirationDate.DateTime;
+                    acc.VipExpired = licensedAddOns.First().Value.ExpirationDate.DateTime;
                 }
             }
 
