@@ -103,37 +103,37 @@ namespace TorlaVex.Account.Login
                 var args = parts[1].Split('&');
                 foreach (var arg in args)
                 {
-                    string[] vs = arg.Split('=');
+                    string[] nameValue = arg.Split('=');
                     // Only an exact, case-sensitive userId name with a single = matches here,
                     // while the value reader below ignores case.
-                    if (vs.Count() == 2)
-                        if (vs[0] == "userId")
+                    if (nameValue.Count() == 2)
+                        if (nameValue[0] == "userId")
                             return true;
                 }
             }
             return false;
         }
 
-        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimayKeyName)
+        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimaryKeyName)
         {
             // Takes the first pair whose name matches, ignoring case, and that has exactly one =.
             // The value is not URL-decoded, so "?a=1&UserId=42" yields "42".
-            string tarString = URL.Query.Replace("?", "").Split('&').FirstOrDefault(
+            string pair = URL.Query.Replace("?", "").Split('&').FirstOrDefault(
                  v => {
 
                      if (!string.IsNullOrWhiteSpace(v))
                      {
                          string[] arg = v.Split('=');
-                         if (arg.Length == 2 && arg[0].Equals(PrimayKeyName, StringComparison.OrdinalIgnoreCase))
+                         if (arg.Length == 2 && arg[0].Equals(PrimaryKeyName, StringComparison.OrdinalIgnoreCase))
                              return true;
 
                      }
                      return false;
                  }
                 );
-            if (tarString == null)
+            if (pair == null)
                 return null;
-            return tarString.Split('=')[1];
+            return pair.Split('=')[1];
         }
     }
 }
