@@ -70,7 +70,7 @@ namespace TorlaVex.Account.Login
                 CacheTime = DateTime.Now,
                 Id = acc.LoginId,
                 IsVip = acc.IsVip,
-                LoginType = Common.Enums.AccountCategory.TorlaVex,
+                LoginType = AccountCategory.TorlaVex,
                 UserName = acc.Id,
                 VipExpired = acc.Expired
             };
@@ -85,7 +85,7 @@ namespace TorlaVex.Account.Login
                 CacheTime = DateTime.Now,
                 Id = acc.LoginId,
                 IsVip = acc.IsVip,
-                LoginType = Common.Enums.AccountCategory.TorlaVex,
+                LoginType = AccountCategory.TorlaVex,
                 UserName = acc.Id,
                 VipExpired = acc.Expired,
                 Token = acc.Token
